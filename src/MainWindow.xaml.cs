@@ -104,7 +104,7 @@ namespace ComplexAlloysVisualisation
                     });
                 }
             }
-            catch(IndexOutOfRangeException e)
+            catch(Exception e) when (e is IndexOutOfRangeException || e is FormatException)
             {
                 MessageBox.Show("File "+filePath+" is corrupted."+Environment.NewLine+Environment.NewLine+e);
             }
@@ -135,6 +135,7 @@ namespace ComplexAlloysVisualisation
         {
             var used_atoms = atoms.Where(atom => masks.Contains(atom.PositionNumber));
             visualModel.Content = atomBuldier.CreateModel(used_atoms, alphaSlider.Value);
+            ScaleAtoms(radius);
         }
 
         private void SetCamera()
@@ -283,9 +284,13 @@ namespace ComplexAlloysVisualisation
         private void scaleTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
             var box = ((TextBox)(sender));
-            var success = box.TryParseDouble(out radius);
+            double value;
+            var success = box.TryParseDouble(out value);
             if(success)
+            {
+                radius = value;
                 ScaleAtoms(radius);
+            }
         }
 
         private void xCameraPosition_TextChanged(object sender, TextChangedEventArgs e)
