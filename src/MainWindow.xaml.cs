@@ -192,15 +192,15 @@ namespace ComplexAlloysVisualisation
                 Model3DGroup modelGroup = (Model3DGroup)visualModel.Content;
                 foreach (Model3D child in modelGroup.Children)
                 {
-                    var child2 = (GeometryModel3D)child;
-                    if (child2.Material is DiffuseMaterial)
+                    var geometryModel = (GeometryModel3D)child;
+                    if (geometryModel.Material is DiffuseMaterial)
                     {
-                        var material = (DiffuseMaterial)child2.Material;
+                        var material = (DiffuseMaterial)geometryModel.Material;
                         material.Brush.Opacity = e.NewValue;
                     }  
-                    if (child2.Material is EmissiveMaterial)
+                    if (geometryModel.Material is EmissiveMaterial)
                     {
-                        var material = (EmissiveMaterial)child2.Material;
+                        var material = (EmissiveMaterial)geometryModel.Material;
                         material.Brush.Opacity = e.NewValue;
                     }  
                 }
@@ -233,18 +233,18 @@ namespace ComplexAlloysVisualisation
         private void maskButton_Checked(object sender, RoutedEventArgs e)
         {
             checkBoxPanel.Visibility = System.Windows.Visibility.Visible;
-            var Story = (Storyboard)Resources["maskIn"];
-            Story.Begin();
+            var story = (Storyboard)Resources["maskIn"];
+            story.Begin();
         }
 
         private void maskButton_Unchecked(object sender, RoutedEventArgs e)
         {
-            var Story = (Storyboard)Resources["maskOut"];
-            Story.Completed += (object sen, EventArgs evn) =>
+            var story = (Storyboard)Resources["maskOut"];
+            story.Completed += (object sen, EventArgs evn) =>
             {
                 checkBoxPanel.Visibility = System.Windows.Visibility.Hidden;
             };
-            Story.Begin();
+            story.Begin();
         }
 
         private void processFilesButton_Click(object sender, RoutedEventArgs e)

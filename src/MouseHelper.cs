@@ -93,11 +93,11 @@ namespace ComplexAlloysVisualisation
             double dx = totalDx / ratio;
             double dy = totalDy / ratio;
 
-            QuaternionRotation3D r = (QuaternionRotation3D)((RotateTransform3D)groupTrans.Children[0]).Rotation;
-            r.Quaternion = new Quaternion(thetaAxis, dx);
+            QuaternionRotation3D thetaRotation = (QuaternionRotation3D)((RotateTransform3D)groupTrans.Children[0]).Rotation;
+            thetaRotation.Quaternion = new Quaternion(thetaAxis, dx);
 
-            QuaternionRotation3D r1 = (QuaternionRotation3D)((RotateTransform3D)groupTrans.Children[1]).Rotation;
-            r1.Quaternion = new Quaternion(phiAxis, dy);
+            QuaternionRotation3D phiRotation = (QuaternionRotation3D)((RotateTransform3D)groupTrans.Children[1]).Rotation;
+            phiRotation.Quaternion = new Quaternion(phiAxis, dy);
             mouseLastPosition = current;
         }
 

@@ -10,7 +10,7 @@ namespace ComplexAlloysVisualisation
         public Model3DGroup CreateModel(IEnumerable<Atom> atoms, double opacity)
         {
             var modelGroup = new Model3DGroup();
-            var meshGeomeshtry = Sphere3D.GetSphere();
+            var sphereMesh = Sphere3D.GetSphere();
             foreach (var atom in atoms)
             {
                 var materialColor = new Color();
@@ -30,7 +30,7 @@ namespace ComplexAlloysVisualisation
                 else
                     material = new DiffuseMaterial(brush);
 
-                var model = new GeometryModel3D(meshGeomeshtry, material);
+                var model = new GeometryModel3D(sphereMesh, material);
                 var x = atom.X * Atom.ToAngstrom;
                 var y = atom.Y * Atom.ToAngstrom;
                 var z = atom.Z * Atom.ToAngstrom;
