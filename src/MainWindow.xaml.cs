@@ -42,8 +42,7 @@ namespace ComplexAlloysVisualisation
         private void MainWindow_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             e.Handled = true;
-            var delta = e.Delta;
-            if(delta > 0 && zoomControl.Zoom < 80)
+            if(e.Delta > 0 && zoomControl.Zoom < 80)
             {
                 zoomControl.Zoom += 0.05;
                 return;
@@ -283,7 +282,7 @@ namespace ComplexAlloysVisualisation
 
         private void scaleTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var box = ((TextBox)(sender));
+            var box = (TextBox)sender;
             double value;
             var success = box.TryParseDouble(out value);
             if(success)

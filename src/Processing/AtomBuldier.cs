@@ -14,10 +14,10 @@ namespace ComplexAlloysVisualisation
             foreach (var atom in atoms)
             {
                 var materialColor = new Color();
-                materialColor.ScR = (float)(atom.AluminiumProbability);
+                materialColor.ScR = (float)atom.AluminiumProbability;
                 materialColor.ScG = 1 - (float)(Math.Abs(atom.MagnesiumProbability - atom.AluminiumProbability) /
                     Math.Abs(atom.MagnesiumProbability + atom.AluminiumProbability));
-                materialColor.ScB = (float)(atom.MagnesiumProbability);
+                materialColor.ScB = (float)atom.MagnesiumProbability;
                 var alpha = (float)(1.0 - atom.VacancyProbability);
                 materialColor.ScA = alpha;
 
