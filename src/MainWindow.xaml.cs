@@ -274,7 +274,6 @@ namespace ComplexAlloysVisualisation
                 ReadPosition(file);
                 parseMasks();
                 draw();
-                ScaleAtoms(radius);
                 SaveRTBAsPNG(fileName + ".png","screens");
             }
             
